@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+namespace SuperBernieWorld.Entities
+{
+	public class AIShroom : AIMeander
+	{
+		public bool Moves { get; set; }
+
+		public AIShroom(Entity parent) : base(parent)
+		{
+			Moves = true;
+			Parent.SpeedScalar = 0.67;
+			FlipOnTouch = false;
+		}
+
+		protected override IEnumerable<int> Routine()
+		{
+			// The shroom pops out of its block first; only then, and only if Moves is true, it
+			// starts wandering like AIMeander.
+			foreach (var yield in PowerUp.PopOutOfBlock(Parent))
+				yield return yield;
+
+			if (Moves)
+			{
+				foreach (var yield in base.Routine())
+					yield return yield;
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace SuperBernieWorld.Entities
+{
+	/// <summary>
+	/// Entities that can be stomped into a shell.
+	/// </summary>
+	public interface IShellEntity
+	{
+		ShellState ShellState { get; }
+	}
+}
