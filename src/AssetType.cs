@@ -6,6 +6,7 @@ namespace SuperBernieWorld
     /// </summary>
     public enum AssetType : int
     {
+        Invalid,
         MainFontKeyboard,
         MainFontXbox,
         MainFontNintendo,

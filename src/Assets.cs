@@ -9,83 +9,6 @@ using SuperBernieWorld.Sprites;
 namespace SuperBernieWorld
 
 {
-    public enum AssetType
-    {
-        FxPalette,
-        TexPalette,
-        Spritesheet,
-        TilesetCastle1,
-        TilesetCastle4,
-        TilesetOutdoor1,
-        TilesetOutdoor2,
-        TilesetOutdoor3,
-        TilesetOutdoor4,
-        World1ParallaxBg,
-        World2ParallaxBg,
-        World3ParallaxBg,
-        World4ParallaxBg,
-        TopPanel,
-        Logo,
-        Cursor,
-        PortraitBernie,
-        PortraitTrump,
-        PortraitJordan,
-        PortraitMcConnell,
-        PortraitCruz,
-        MusVictory,
-        MusDeath,
-        MusInvincible,
-        MusOverworld,
-        MusOverworldFast,
-        MusCastle,
-        MusCastleFast,
-        SfxChat,
-        SfxCoin,
-        SfxFlag,
-        SfxJump,
-        SfxPowDown,
-        SfxPowUp,
-        SfxStomp,
-        SfxBounce,
-        SfxFire,
-        SfxShoot,
-        SfxReveal,
-        MainFontKeyboard,
-        MainFontXbox,
-        MainFontNintendo,
-        MainFontPlayStation,
-        World1CastleBg,
-        World2CastleBg,
-        World4CastleBg,
-        BernieSpriteSmall,
-        BernieSpriteLarge,
-        MagambaSprite,
-        MitchSpriteGreen,
-        MitchSpriteRed,
-        GreenShellSprite,
-        RedShellSprite,
-        TrashmanSprite,
-        GopobooSprite,
-        CheeseSprite,
-        CoinSprite,
-        RoseSprite,
-        IceSprite,
-        FireSprite,
-        LeverSprite,
-        FistSprite,
-        CheckpointSprite,
-        LavaSplashSprite,
-        RoseProjectileSprite,
-        MoneyBagSprite,
-        TikiTorchSprite,
-        BusSprite,
-        ParaMitchSpriteGreen,
-        ParaMitchSpriteRed,
-        TrumpSprite,
-        ParaTrumpSprite,
-        BossSprite
-    }
-
     public static class Assets
     {
         static ContentManager content;
@@ -229,7 +152,7 @@ namespace SuperBernieWorld
             // so changing it through one key also changes it under the others. The next line then
             // gives World4CastleBg its own map.
             assets[AssetType.World1CastleBg] = assets[AssetType.World2CastleBg] =
-                assets[AssetType.World4CastleBg] =
+                assets[AssetType.World3CastleBg] =
                 content.Load<Map>("bg-castle1.json");
             assets[AssetType.World4CastleBg] = content.Load<Map>("bg-castle4.json");
             // Every sprite below is built inside the load callback, so the sprite keys only exist
@@ -355,7 +278,7 @@ namespace SuperBernieWorld
                 null, null, null, null, null, null, null, null);
 
                 // Boss
-                assets[AssetType.BossSprite] = new Sprite(1, 2,
+                assets[AssetType.TikiTorcherSprite] = new Sprite(1, 2,
                 new List<SubTexture> { Sprite.MakeFrame(texture, 23, 12, 1, 2),
                 Sprite.MakeFrame(texture, 24, 12, 1, 2) },
                 null, null, null, null,
@@ -413,7 +336,7 @@ namespace SuperBernieWorld
                 null, null, null, null, null, null, null, null);
 
                 // Trump Sprite
-                assets[AssetType.TrumpSprite] = new Sprite(2, 2,
+                assets[AssetType.RepublicanSprite] = new Sprite(2, 2,
                 new List<SubTexture>
                 {
                     Sprite.MakeFrame(texture, 20, 8, 2, 2),
@@ -433,7 +356,7 @@ namespace SuperBernieWorld
                 });
 
                 // Para Trump Sprite
-                assets[AssetType.ParaTrumpSprite] = new Sprite(2, 2,
+                assets[AssetType.CheetoSprite] = new Sprite(2, 2,
                 new List<SubTexture>
                 {
                     Sprite.MakeFrame(texture, 26, 6, 2, 2),

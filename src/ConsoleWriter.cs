@@ -23,6 +23,15 @@ namespace SuperBernieWorld
             console.Write(value);
         }
 
+        /// <summary>
+        /// StreamWriter.WriteLine writes to the stream without going through Write.
+        /// </summary>
+        public override void WriteLine(string value)
+        {
+            base.WriteLine(value);
+            console.WriteLine(value);
+        }
+
         public override void Write(char value)
         {
             base.Write(value);

@@ -171,6 +171,13 @@ namespace SuperBernieWorld
             Input.Bind(GamepadButtons.Select, InputType.Pressed, Cancel);
             Input.Bind(GamepadButtons.Start, InputType.Pressed, Accept);
 
+            // Debug: F1 grows Bernie, F2 shrinks him, F3 gives the fist.
+            if (args.Contains("--debug"))
+            {
+                Input.Bind(Key.F1, InputType.Pressed, e => (mode as Game)?.Embiggen());
+                Input.Bind(Key.F2, InputType.Pressed, e => (mode as Game)?.Ensmallen());
+                Input.Bind(Key.F3, InputType.Pressed, e => (mode as Game)?.Emfisten());
+            }
 
         }
 
@@ -388,7 +395,7 @@ namespace SuperBernieWorld
 
         /// <summary>
         /// The level index is world * 3 + level, e.g. world 1, level 2 gives 5. Labels are
-        /// one-based, and only the very first level plays the world's intro cutscene first. World 0
+        /// one-based, and each world's first level plays the world's intro cutscene first. World 0
         /// resets Bernie to Small.
         /// </summary>
         public void StartGame(int world = 0, int level = 0)
@@ -398,7 +405,7 @@ namespace SuperBernieWorld
                 Core.BernieState = BernieState.Small;
             }
 
-            if (world == 0 && level == 0)
+            if (level == 0)
             {
                 nextMode = new Cutscene(this, new PreLevel(this, new Game(this, (world * 3 + level)), world + 1, level + 1), Cutscenes.Scenes[world]);
             }

@@ -1,6 +1,6 @@
 using Franca;
 using Franca.Tweening;
-using SuperBernieWorld.Coroutines;
+using Coroutines;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -237,7 +237,7 @@ namespace SuperBernieWorld
             if (!playingMusic)
             {
                 playingMusic = true;
-                Audio.PlayMusic(AssetType.MusOverworld);
+                Audio.PlayMusic(AssetType.MusOverworld, true);
             }
         }
 
@@ -248,11 +248,11 @@ namespace SuperBernieWorld
             using (batch.GraphicsDevice.SetRenderTarget(Core.SwitchRenderTargets(null), true))
             {
                 // Calc.Mod keeps the index in range as styleIndex grows without bound.
-                renderers[Calc.Mod(styleIndex + 1, renderers.Length)].Render(batch);
+                renderers[Calc.Mod(styleIndex + 1, renderers.Length)].Render(batch, null, null, true);
             }
             Core.SwitchRenderTargets(null);
 
-            renderers[Calc.Mod(styleIndex, renderers.Length)].Render(batch);
+            renderers[Calc.Mod(styleIndex, renderers.Length)].Render(batch, null, null, true);
             batch.Begin();
             batch.Draw(Core.LastTarget, Vector2.Zero, Color.White * styleAlpha);
 

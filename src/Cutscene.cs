@@ -129,7 +129,7 @@ namespace SuperBernieWorld
         public override void Update()
         {
             co.Resume(null);
-            if (co.Status == CoStatus.Finished)
+            if (co.Status == CoStatus.Ended)
             {
                 Next();
             }

@@ -85,7 +85,7 @@ namespace SuperBernieWorld
 			Core.Random = new RNG((world * 10847 | level * 10847 << 16) ^ (name ?? "missing state name").GetUniqueHash() ^ (gopName ?? "missing republican name").GetUniqueHash());
 			
 			map = Assets.Maps[this.mapIndex].MakeInstance();
-			background = Assets.Get<Map>((level == 3 ? AssetType.BackgroundC : AssetType.BackgroundA) + (world - 1));
+			background = Assets.Get<Map>((level == 3 ? AssetType.World1CastleBg : AssetType.World1ParallaxBg) + (world - 1));
 			renderer = new GameRenderer
 			{
 				Map = map,
@@ -298,7 +298,7 @@ namespace SuperBernieWorld
 
 		private void PlayMusic(bool fast)
 		{
-			var track = level == 3 ? AssetType.MusBossStart : AssetType.MusMainStart;
+			var track = level == 3 ? AssetType.MusCastle : AssetType.MusOverworld;
 			// Each fast track is assumed to directly follow its normal track in AssetType.
 			if (fast) track++;
 
@@ -580,15 +580,15 @@ namespace SuperBernieWorld
 			{
 				var rounded = renderer.ClampScroll(renderer.Scroll, map.Width);
 				var fullscreenText = Parent.DisableAltEnter ? "" : "Fullscreen " + '\ue11F'.ToStringInvariant();
-				var oo = Core.ControllerType == ControllerType.Dpad
+				var oo = Core.ControllerType == ControllerType.Keyboard
 					? " / " + '\ue108'.ToStringInvariant() + '\ue109'.ToStringInvariant()
 					: "";
-				var pp = Core.ControllerType == ControllerType.Dpad
+				var pp = Core.ControllerType == ControllerType.Keyboard
 					? " / " + '\ue10A'.ToStringInvariant() + ""
 					: "";
 				
 				font.Draw(string.Format(TutorialText, 
-					'\ue100'.ToStringInvariant(), '\ue101'.ToStringInvariant(), '\ue105'.ToStringInvariant() + (Core.ControllerType != ControllerType.Dpad ? '\ue107'.ToStringInvariant() : ""), '\ue104'.ToStringInvariant() + (Core.ControllerType != ControllerType.Dpad ? '\ue106'.ToStringInvariant() : ""), '\ue102'.ToStringInvariant(), oo, fullscreenText, pp), 
+					'\ue100'.ToStringInvariant(), '\ue101'.ToStringInvariant(), '\ue105'.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? '\ue107'.ToStringInvariant() : ""), '\ue104'.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? '\ue106'.ToStringInvariant() : ""), '\ue102'.ToStringInvariant(), oo, fullscreenText, pp), 
 					48 - rounded, 80, bucket: true);
 			}
 

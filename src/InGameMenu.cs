@@ -19,22 +19,22 @@ namespace SuperBernieWorld {
 		public double AcceptSoundPitch;
 		public bool IsUrl;
 
-		public MenuOption(string text, int x, int y, HAlign align = HAlign.Center, Action onAccept = null, Action onRight = null, Action onLeft = null, bool playSound = true, AssetType acceptSound = AssetType.SfxChat, double acceptSoundPitch = 1, Action<InputDevice> onUrl = null) : this(text, new Point(x, y), align, onAccept, onRight, onLeft, playSound, acceptSound, acceptSoundPitch, onUrl) {
+		public MenuOption(string text, int x, int y, HAlign align = HAlign.Center, Action onAccept = null, Action onRight = null, Action onLeft = null, bool playSound = true, AssetType sound = AssetType.SfxChat, double acceptSoundPitch = 1, Action<InputDevice> openUrl = null) : this(text, new Point(x, y), align, onAccept, onRight, onLeft, playSound, sound, acceptSoundPitch, openUrl) {
 		}
-		public MenuOption(string text, Point location, HAlign align = HAlign.Center, Action onAccept = null, Action onRight = null, Action onLeft = null, bool playSound = true, AssetType acceptSound = AssetType.SfxChat, double acceptSoundPitch = 1, Action<InputDevice> onUrl = null) {
+		public MenuOption(string text, Point location, HAlign align = HAlign.Center, Action onAccept = null, Action onRight = null, Action onLeft = null, bool playSound = true, AssetType sound = AssetType.SfxChat, double acceptSoundPitch = 1, Action<InputDevice> openUrl = null) {
 			Text = text;
 			Location = location;
 			Align = align;
 			// An option is selectable only when it has an accept or URL action; other options are
 			// plain labels.
-			Selectable = onAccept != null || onUrl != null;
+			Selectable = onAccept != null || openUrl != null;
 			OnAccept = onAccept;
 			OnLeft = onLeft;
 			OnRight = onRight;
 			PlaySound = playSound;
-			AcceptSound = acceptSound;
+			AcceptSound = sound;
 			AcceptSoundPitch = acceptSoundPitch;
-			OnUrl = onUrl;
+			OnUrl = openUrl;
 		}
 	}
 	public static class MenuStackExtensions {

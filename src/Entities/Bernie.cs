@@ -174,7 +174,7 @@ namespace SuperBernieWorld.Entities
                         if (dir == Direction.Left)
                             ent.X -= Math.Min(0.45, (entHitbox.Right - palHitbox.Left) / 16.0);
                         else
-                            ent.X += Math.Min(0.45, (entHitbox.Right - palHitbox.Left) / 16.0);
+                            ent.X += Math.Min(0.45, (palHitbox.Right - entHitbox.Left) / 16.0);
                     };
 
                     if (stomp)

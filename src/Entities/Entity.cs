@@ -202,7 +202,7 @@ namespace SuperBernieWorld.Entities
                 if (deathCo != null)
                 {
                     deathCo.Resume();
-                    if (deathCo.Status == Coroutines.CoStatus.Dead)
+                    if (deathCo.Status == Coroutines.CoStatus.Ended)
                         Dead = true;
                 }
                 else if (Y >= 18)
@@ -449,7 +449,7 @@ namespace SuperBernieWorld.Entities
 
             switch (this.collisionStyle)
             {
-                case CollisionBoxStyle.Smb1:
+                case CollisionBoxStyle.Default:
                     {
                         // Smb1 style: 1x1 gives height .625, collisionH .625 wide, collisionV .5
                         // wide and the full height.
@@ -472,7 +472,7 @@ namespace SuperBernieWorld.Entities
                             this.Y - 0);
                     }
                     break;
-                case CollisionBoxStyle.Smb3:
+                case CollisionBoxStyle.Projectile:
                 default:
                     {
                         // Smb3 style: half-width and half-height boxes centred vertically in the

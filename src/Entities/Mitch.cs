@@ -16,10 +16,10 @@ namespace SuperBernieWorld.Entities
 
         public Mitch(Color color, string data, Rectangle area) : this(color, data, PositionFromArea(area))
         { }
-        public Mitch(Color color, string data, Vector2 pos) : base(Assets.Get<Sprite>(AssetType.MitchGreenSprite + (int)color), data, pos)
+        public Mitch(Color color, string data, Vector2 pos) : base(Assets.Get<Sprite>(AssetType.MitchSpriteGreen + (int)color), data, pos)
         {
             this.color = color;
-            this.shell = new ShellState(this, AssetType.MitchGreenSpriteShell + (int)this.color);
+            this.shell = new ShellState(this, AssetType.GreenShellSprite + (int)this.color);
         }
         public override bool ApplyMovementPhysics => false;
         public ShellState ShellState => shell;

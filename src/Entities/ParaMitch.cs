@@ -9,7 +9,7 @@ namespace SuperBernieWorld.Entities
         { }
         public ParaMitch(Mitch.Color color, string data, Vector2 pos) : base(color, data, pos)
         {
-            this.SetSprite(Assets.Get<Sprite>(AssetType.MitchParaGreenSprite + (int)color));
+            this.SetSprite(Assets.Get<Sprite>(AssetType.ParaMitchSpriteGreen + (int)color));
         }
 
         public override bool ApplyMovementPhysics => false;
@@ -27,7 +27,7 @@ namespace SuperBernieWorld.Entities
             {
                 this.ApplyPhysics = true;
                 this.SetAI(base.CreateAI());
-                this.SetSprite(Assets.Get<Sprite>(AssetType.MitchGreenSprite + (int)color));
+                this.SetSprite(Assets.Get<Sprite>(AssetType.MitchSpriteGreen + (int)color));
             }
             stomped = true;
 

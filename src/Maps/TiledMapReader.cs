@@ -314,6 +314,8 @@ namespace SuperBernieWorld.Maps
 		public readonly ushort Tileset;
 		public readonly ushort Tile;
 
+		public static readonly TileID EmptySpace = default(TileID);
+
 		public TileID(int tileset, int tile)
 		{
 			if (tileset < 0 || tileset > ushort.MaxValue) throw new ArgumentOutOfRangeException("tileset");

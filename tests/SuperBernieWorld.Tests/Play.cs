@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SuperBernieWorld.Tests
+{
+    /// <summary>
+    /// Runs the game through Program.Main on typed input, as a user would, and returns what it
+    /// printed. Local storage goes to a folder of the test run's own.
+    /// </summary>
+    public static class Play
+    {
+        public static readonly string DataHome = Path.Combine(Path.GetTempPath(), "sbw-tests-" + Environment.ProcessId);
+
+        public static string Run(string input, params string[] args)
+        {
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
+            var output = new StringWriter();
+            TextWriter oldOut = Console.Out;
+            TextReader oldIn = Console.In;
+            Console.SetOut(output);
+            Console.SetIn(new StringReader(input));
+            try
+            {
+                Program.Main(args);
+            }
+            finally
+            {
+                Console.SetOut(oldOut);
+                Console.SetIn(oldIn);
+            }
+            return output.ToString();
+        }
+    }
+}
