@@ -20,7 +20,7 @@ namespace Franca.IO
 
         public Storage(string root)
         {
-            folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), root);
+            folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), root);
         }
 
         public bool Contains(string key)

@@ -14,6 +14,21 @@ namespace SuperBernieWorld.Tests
     {
         public static readonly string DataHome = Path.Combine(Path.GetTempPath(), "sbw-tests-" + Environment.ProcessId);
 
+        static bool loaded;
+
+        /// <summary>
+        /// Runs the game for one frame once, so that its content, fonts, sounds and storage are
+        /// loaded for tests that call the game's parts directly.
+        /// </summary>
+        public static void Loaded()
+        {
+            if (!loaded)
+            {
+                Run("wait 1\n");
+                loaded = true;
+            }
+        }
+
         public static string Run(string input, params string[] args)
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);
