@@ -16,6 +16,15 @@ namespace SuperBernieWorld.Tests
 
         static bool loaded;
 
+        /// <summary>Forgets what the game stored, such as the volume.</summary>
+        public static void ClearStorage()
+        {
+            if (Directory.Exists(DataHome))
+            {
+                Directory.Delete(DataHome, true);
+            }
+        }
+
         /// <summary>
         /// Runs the game for one frame once, so that its content, fonts, sounds and storage are
         /// loaded for tests that call the game's parts directly.
