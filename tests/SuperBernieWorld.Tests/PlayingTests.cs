@@ -45,6 +45,13 @@ namespace SuperBernieWorld.Tests
         }
 
         [Fact]
+        public void AGamepadsStickWalksAndItsDpadWithBRuns()
+        {
+            Assert.Contains(Hud("01", "0000003"), Play.Run(ToLevel + "pad:LeftThumbX=0.8 100\nscreen\n"));
+            Assert.Contains(Hud("04", "0000012"), Play.Run(ToLevel + "pad:DpadRight+pad:B 100\nscreen\n"));
+        }
+
+        [Fact]
         public void CrouchingKeepsALargeBernieFromWalking()
         {
             Assert.Contains(Hud("00", "0000000"), Play.Run(ToLevel + "F1\nwait 60\nDown+Right 100\nscreen\n", "--debug"));
