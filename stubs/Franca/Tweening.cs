@@ -48,9 +48,10 @@ namespace Franca.Tweening
             return new BaseTween<double>((a, b, t) => a + (b - a) * t);
         }
 
+        /// <summary>A tween with nothing to tick: it only takes its time.</summary>
         public static TweenItem Pause(double seconds)
         {
-            return new PauseTween(seconds);
+            return Double().Duration(seconds);
         }
 
         public static TweenSequence Sequence(params TweenItem[] items)
@@ -99,34 +100,6 @@ namespace Franca.Tweening
         {
             active.Clear();
             lastReal = TimeSpan.Zero;
-        }
-
-        class PauseTween : TweenItem
-        {
-            readonly double duration;
-            double elapsed;
-
-            public PauseTween(double duration)
-            {
-                this.duration = duration;
-            }
-
-            internal override void Reset()
-            {
-                base.Reset();
-                elapsed = 0;
-            }
-
-            internal override double Advance(double dt)
-            {
-                elapsed += dt;
-                if (elapsed < duration)
-                {
-                    return -1;
-                }
-                State = TweenState.Completed;
-                return elapsed - duration;
-            }
         }
 
         class ParallelTween : TweenItem
