@@ -16,14 +16,12 @@ namespace SuperBernieWorld.Entities
         public override int Points => 244;
 
         /// <summary>
-        /// Die already adds Points, and this adds them again, so a stomp scores twice the points.
+        /// A stomp kills it; Die adds its Points once.
         /// </summary>
         public override bool Stomped()
         {
             this.Die();
 
-            Score.Value += Points;
-            
             return true;
         }
 

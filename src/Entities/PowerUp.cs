@@ -454,14 +454,13 @@ namespace SuperBernieWorld.Entities
 		}
 
 		/// <summary>
-		/// Falls with normal gravity and without AI once stomped; points are added here directly.
+		/// Falls with normal gravity and without AI once stomped; Die adds its Points once.
 		/// </summary>
 		public override bool Stomped()
 		{
 			GravityScalar = 1;
 			SetAI(null);
 			Die();
-			Score.Value += Points;
 			return true;
 		}
 
@@ -606,11 +605,13 @@ namespace SuperBernieWorld.Entities
         }
 
 		/// <summary>
-		/// Sets Dead and plays the stomp sound without calling the base Die.
+		/// Sets Dead, adds its Points and plays the stomp sound without calling the base Die, so it
+		/// does not hop.
 		/// </summary>
 		public override void Die()
 		{
 			Dead = true;
+			Score.Value += Points;
 			Audio.PlaySound(AssetType.SfxStomp, 1, 1);
 			DeathAudioPlayed = true;
 		}

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using Franca;
 using SuperBernieWorld.Entities;
+using SuperBernieWorld.Maps;
 using Xunit;
 
 namespace SuperBernieWorld.Tests
@@ -41,6 +43,38 @@ namespace SuperBernieWorld.Tests
             var small = new Bernie(null, new Vector2(10, 12));
             small.Touch(new Magamba(null, new Vector2(10.5, 12)), false);
             Assert.True(small.Dying);
+        }
+
+        /// <summary>
+        /// Each kill adds the enemy's Points once: a stomped Ice or Tiki Torcher, and a Trashman
+        /// that a rose hits in a level.
+        /// </summary>
+        [Fact]
+        public void AKilledEnemyScoresItsPointsOnce()
+        {
+            var bernie = new Bernie(null, new Vector2(10, 12));
+            foreach (Entity enemy in new Entity[] { new Ice(null, new Vector2(10, 13)), new TikiTorcher(null, new Vector2(10, 13)) })
+            {
+                Score.Value = 0;
+                bernie.Touch(enemy, true);
+                Assert.True(enemy.Dying);
+                Assert.Equal(enemy.Points, Score.Value);
+            }
+
+            var trashman = new Trashman(null, new Vector2(10, 13));
+            var rose = new RoseProjectile(null, new Vector2(10, 13));
+            var map = new MapInstance { Width = 20, Height = 15, Layers = new List<MapLayer>(), Entities = new List<Entity> { rose, trashman } };
+            foreach (Entity e in map.Entities)
+            {
+                e.Map = map;
+                e.Activate();
+            }
+            Score.Value = 0;
+            Physics.Reset();
+            TimeSpan accumulator = TimeSpan.FromSeconds(1 / 60.0);
+            Physics.Resolve(map, ref accumulator);
+            Assert.True(trashman.Dead);
+            Assert.Equal(200, Score.Value);
         }
 
         /// <summary>
