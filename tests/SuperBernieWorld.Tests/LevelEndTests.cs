@@ -37,11 +37,6 @@ namespace SuperBernieWorld.Tests
             }, RegexOptions.Multiline);
         }
 
-        static int Count(string output, string text)
-        {
-            return output.Split(text).Length - 1;
-        }
-
         [Fact]
         public void FlagEndTalliesThenShowsTheNextLevelsCard()
         {
@@ -80,7 +75,7 @@ namespace SuperBernieWorld.Tests
             {
                 Assert.Contains("You have defeated " + boss + "!", output);
             }
-            Assert.Equal(4, Count(output, "Starting 'Cutscene' mode"));
+            Assert.Equal(4, Play.Count(output, "Starting 'Cutscene' mode"));
             Assert.Contains("Please don't kick me out of the White House!", output);
             string end = output.Substring(output.IndexOf("Starting 'EndScreen' mode"));
             Assert.Contains("Congratulations!", end);

@@ -77,10 +77,10 @@ namespace SuperBernieWorld.Tests
             Assert.Contains("Starting 'Credits' mode", output);
             Assert.Contains("open url: https://profiles.example/alexporter", output);
             Assert.Contains("open url: https://profiles.example/samrivera", output);
-            Assert.Equal(2, output.Split("Starting 'Titlescreen' mode").Length - 1);
+            Assert.Equal(2, Play.Count(output, "Starting 'Titlescreen' mode"));
 
             output = Play.Run(credits + "Escape\nwait 120\n");
-            Assert.Equal(2, output.Split("Starting 'Titlescreen' mode").Length - 1);
+            Assert.Equal(2, Play.Count(output, "Starting 'Titlescreen' mode"));
         }
 
         [Fact]

@@ -38,6 +38,12 @@ namespace SuperBernieWorld.Tests
             }
         }
 
+        /// <summary>How many times the text occurs in the output.</summary>
+        public static int Count(string output, string text)
+        {
+            return output.Split(text).Length - 1;
+        }
+
         public static string Run(string input, params string[] args)
         {
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", DataHome);

@@ -25,7 +25,7 @@ namespace SuperBernieWorld.Tests
 
         static int LevelStarts(string output)
         {
-            return output.Split("Starting 'Game' mode").Length - 1;
+            return Play.Count(output, "Starting 'Game' mode");
         }
 
         [Fact]
