@@ -69,8 +69,8 @@ namespace SuperBernieWorld
                 VSyncStyle = VSyncStyle.Adaptive;
             }
 
-            // Keyed by every stick axis because Update indexes this dictionary for each axis a
-            // gamepad reports; an axis missing here would throw.
+            // Keyed by every stick axis; Update reads any other axis a gamepad reports, such as
+            // a trigger, as 0.
             lastAxisValue = new Dictionary<GamepadAxis, double>()
             {
                 { GamepadAxis.LeftThumbX, 0.0 },
@@ -486,7 +486,7 @@ namespace SuperBernieWorld
                         // Navigate fires only on the frame an axis crosses the threshold from a
                         // neutral previous frame; Move repeats every frame while it stays past the
                         // threshold.
-                        if (Math.Abs(lastAxisValue[axisType]) < axisThreshold)
+                        if (Math.Abs(lastAxisValue.GetValueOrDefault(axisType)) < axisThreshold)
                         {
                             if (axisType == GamepadAxis.LeftThumbX || axisType == GamepadAxis.RightThumbX)
                             {

@@ -173,7 +173,7 @@ namespace SuperBernieWorld {
 			RenderBg(batch, titleMode);
 			int actualScroll = titleMode || ScrollOverride ? Scroll : ClampScroll(Scroll, GetClampWidth(map));
 			int startX, endX;
-			if (titleMode) {
+			if (titleMode || ScrollOverride) {
 				GetScreenTiles(actualScroll, false, map.Width, out startX, out endX, 0);
 			} else {
 				GetScreenTiles(out startX, out endX, 0);

@@ -58,10 +58,8 @@ namespace SuperBernieWorld {
 		public Menu(params MenuOption[] options) {
 			Options = (options ?? new MenuOption[0]).ToList();
 			CanClose = true;
-			// Uses options directly, so a null array throws here even though Options was already
-			// built.
-			for (int i = 0; i < options.Length; i++) {
-				if (options[i].Selectable) {
+			for (int i = 0; i < Options.Count; i++) {
+				if (Options[i].Selectable) {
 					SelectableCount++;
 				}
 			}

@@ -119,7 +119,7 @@ namespace SuperBernieWorld {
 			map.Lever.FlipLever();
 			// bounce boss
 			Audio.PlaySound(AssetType.SfxBounce, 1, 2.5);
-			boss.TextureOverride = () => {
+			boss?.TextureOverride = () => {
 				return bossEnt.Sprite.GetFalling(0);
 			};
 			startTime = Time.Real;
@@ -169,17 +169,17 @@ namespace SuperBernieWorld {
 			// fall
 			var fallSound = Audio.PlaySound(AssetType.SfxFlag, 1, 1);
 			TimeSpan fallTime = TimeSpan.FromSeconds(1);
-			double fallBaseY = bossEnt.Y;
+			double fallBaseY = bossEnt?.Y ?? 0;
 			BaseTween<double> tween = (BaseTween<double>)Tween.Double().From(0).To(1).Duration(fallTime).OnTick(v => {
 				// Drops the boss to row 15 over one second.
-				bossEnt.Y = Lerp(fallBaseY, 15, v);
+				bossEnt?.Y = Lerp(fallBaseY, 15, v);
 			}).Start();
 			while (tween.State != TweenState.Finished) {
 				yield return 1;
 			}
 			fallSound.Stop();
 			Audio.PlaySound(AssetType.SfxBounce, 1, 0.33);
-			if (boss.IsFlamingHotCheeto) {
+			if (boss != null && boss.IsFlamingHotCheeto) {
 				boss.TextureOverride = () => {
 					return bossEnt.Sprite.GetCrouching(0);
 				};

@@ -69,7 +69,7 @@ namespace SuperBernieWorld.Entities
 				// Keeps any time past the lurk length so the rise picks up where it should instead
 				// of restarting.
 				lastPhaseTime = Time.Game - overTime;
-				elapsed -= lastPhaseTime + TimeSpan.FromSeconds(phaseLurkSeconds);
+				elapsed -= TimeSpan.FromSeconds(phaseLurkSeconds);
 
 				// Turn around
 				foreach (var e in Parent.Map.Entities)
@@ -96,7 +96,7 @@ namespace SuperBernieWorld.Entities
 				// Enter phase threat,
 				// correct overtime
 				lastPhaseTime += TimeSpan.FromSeconds(phaseRiseSeconds);
-				elapsed -= lastPhaseTime;
+				elapsed -= TimeSpan.FromSeconds(phaseRiseSeconds);
 
 				// Threat
 				while (elapsed < TimeSpan.FromSeconds(phaseThreatSeconds))
@@ -109,7 +109,7 @@ namespace SuperBernieWorld.Entities
 				// Enter phase lowering,
 				// correct overtime
 				lastPhaseTime += TimeSpan.FromSeconds(phaseThreatSeconds);
-				elapsed -= lastPhaseTime;
+				elapsed -= TimeSpan.FromSeconds(phaseThreatSeconds);
 
 				// Lower
 				while (elapsed < TimeSpan.FromSeconds(phaseLowerSeconds))

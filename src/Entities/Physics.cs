@@ -330,11 +330,15 @@ namespace SuperBernieWorld.Entities
                                         ent.AI.OnCollideH();
                                 }
                             }
+                            // The next tile is checked against the pushed box.
+                            ent.GetCollisionInfo(out _, out collisionH, out _);
                         }
                     }
 
                     // Recomputed because the horizontal push moved X.
                     ent.GetCollisionInfo(out volume, out collisionH, out collisionV);
+                    collisionV_Top = new RectangleF(collisionV.Left, collisionV.Top, collisionV.Width, collisionV.Height / 2);
+                    collisionV_Bot = new RectangleF(collisionV.Left, collisionV.Top + collisionV.Height / 2, collisionV.Width, collisionV.Height / 2);
                     foreach (RectangleF area in GetCollisions(volume))
                     {
                         if (collisionV.Intersects(area))

@@ -42,12 +42,12 @@ namespace SuperBernieWorld.Entities
 			var duration = 0.3;
 			while ((elapsed = Time.Game - startTime) < TimeSpan.FromSeconds(duration))
 			{
-				// Clamp keeps the rise at exactly one tile even if the last frame overshoots the
-				// duration.
 				var t = Calc.Clamp(elapsed.TotalSeconds / duration, 0, 1);
 				ent.Y = startY - t;
 				yield return 1;
 			}
+			// The last frame overshoots the duration, so the rise ends at exactly one tile.
+			ent.Y = startY - 1;
 			// Drawn under tiles until fully out, so it appears to emerge from inside the block.
 			ent.DrawUnder = false;
 			ent.ApplyPhysics = true;

@@ -159,10 +159,10 @@ namespace SuperBernieWorld.Maps
 							if (aligned)
 							{
 								start = start.Floor();
-								// Aligned objects snap to whole tiles and get a 1x1 area one tile
-								// up and left of the floored anchor; e.g. start (3, 4) gives area
-								// (2, 3, 1, 1).
-								area = new Rectangle((int)start.X - 1, (int)start.Y - 1, 1, 1);
+								// Aligned objects snap to whole tiles and get a 1x1 area in the
+								// floored centre column, one tile up from the bottom anchor; e.g.
+								// start (3, 4) gives area (3, 3, 1, 1).
+								area = new Rectangle((int)start.X, (int)start.Y - 1, 1, 1);
 							}
 							if (HasData(o) || oTile.DefaultData != null && oTile.DefaultData.Count > 0)
 							{

@@ -26,7 +26,7 @@ namespace SuperBernieWorld.Sprites {
 		/// With no power-up frames, callers get eight as the frame count even though the fallback
 		/// draws standing frames.
 		/// </summary>
-		public int PowerUpFrames => powerUp?.Count ?? 8;
+		public int PowerUpFrames => powerUp?.Count > 0 ? powerUp.Count : 8;
 
 		public Sprite(
 			int sizeX, int sizeY,

@@ -66,7 +66,9 @@ namespace Franca
         LeftThumbX,
         LeftThumbY,
         RightThumbX,
-        RightThumbY
+        RightThumbY,
+        LeftTrigger,
+        RightTrigger
     }
 
     public enum DeadzoneProcessingStyle

@@ -44,6 +44,18 @@ namespace SuperBernieWorld.Tests
             Assert.Equal(2, bernie.X);
             Assert.Equal(11, bernie.Y);
             Assert.IsType<Magamba>(map.Entities[1]);
+
+            // An aligned tile object, anchored at the bottom-left of the same tile, stands where
+            // the plain object does.
+            var objects = new Tileset("{\"tilewidth\":16,\"tileheight\":16,\"columns\":0,\"margin\":0,\"spacing\":0,\"tilecount\":1,"
+                + "\"tiles\":{\"0\":{\"image\":\"bernie.png\",\"imagewidth\":16,\"imageheight\":16}},\"tileproperties\":{\"0\":{\"aligned\":true}}}", null);
+            var tiled = new Map();
+            tiled.Tilesets.Add(new TilesetInfo(1, objects));
+            TiledMapReader.LoadFromJson(Json.Parse("{\"width\":20,\"height\":15,\"layers\":[{\"type\":\"objectgroup\",\"visible\":true,\"objects\":["
+                + "{\"type\":\"\",\"gid\":1,\"x\":32,\"y\":176,\"width\":16,\"height\":16}]}]}"), tiled);
+            var aligned = Assert.IsType<Bernie>(tiled.Entities[0]);
+            Assert.Equal(bernie.X, aligned.X);
+            Assert.Equal(bernie.Y, aligned.Y);
         }
 
         [Fact]

@@ -48,6 +48,8 @@ namespace SuperBernieWorld.Tests
         public void AGamepadsStickWalksAndItsDpadWithBRuns()
         {
             Assert.Contains(Hud("01", "0000003"), Play.Run(ToLevel + "pad:LeftThumbX=0.8 100\nscreen\n"));
+            // A trigger held beside the stick is no stick axis and changes nothing.
+            Assert.Contains(Hud("01", "0000003"), Play.Run(ToLevel + "pad:LeftThumbX=0.8+pad:LeftTrigger=1 100\nscreen\n"));
             Assert.Contains(Hud("04", "0000012"), Play.Run(ToLevel + "pad:DpadRight+pad:B 100\nscreen\n"));
         }
 
