@@ -100,7 +100,7 @@ namespace Franca
         public bool WasPressed { get; internal set; }
     }
 
-    /// <summary>One stick axis: negative X is left, positive Y is down.</summary>
+    /// <summary>One axis, a stick's or a trigger's: on a stick negative X is left, positive Y is down.</summary>
     public struct GamepadAxisValue
     {
         public GamepadAxis Type { get; internal set; }
