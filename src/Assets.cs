@@ -162,7 +162,7 @@ namespace SuperBernieWorld
                 Texture texture = (Texture)ai;
                 // This is a single list used for climbing by both Bernie sprites. The three frames
                 // repeat three times to fill nine entries.
-                List<SubTexture> marioFirePlayerClimbingFrames = new List<SubTexture> {
+                List<SubTexture> bernieClimbingFrames = new List<SubTexture> {
                     Sprite.MakeFrame(texture, 10, 0, 1, 2),
                     Sprite.MakeFrame(texture, 11, 0, 1, 2),
                     Sprite.MakeFrame(texture, 12, 0, 1, 2),
@@ -186,7 +186,7 @@ namespace SuperBernieWorld
                 new List<SubTexture> { Sprite.MakeFrame(texture, 8, 0, 1, 2) },
                 new List<SubTexture> { Sprite.MakeFrame(texture, 9, 0, 1, 2) },
                 new List<SubTexture> { Sprite.MakeFrame(texture, 1, 0, 1, 2) },
-                null, marioFirePlayerClimbingFrames);
+                null, bernieClimbingFrames);
 
                 // BERNIE LARGE
                 assets[AssetType.BernieSpriteLarge] = new Sprite(1, 2,
@@ -202,7 +202,7 @@ namespace SuperBernieWorld
                 new List<SubTexture> { Sprite.MakeFrame(texture, 11, 2, 1, 2) },
                 null,
                 new List<SubTexture> { Sprite.MakeFrame(texture, 1, 2, 1, 2) },
-                new List<SubTexture> { Sprite.MakeFrame(texture, 2, 2, 1, 2) }, marioFirePlayerClimbingFrames);
+                new List<SubTexture> { Sprite.MakeFrame(texture, 2, 2, 1, 2) }, bernieClimbingFrames);
 
                 //Magamba
                 assets[AssetType.MagambaSprite] = new Sprite(1, 1, null,

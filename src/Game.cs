@@ -482,22 +482,22 @@ namespace SuperBernieWorld
 			}
 
 			player.GetCollisionInfo(out var bounds, out _, out var subBounds);
-			var cheeto = map.Entities.Where(e => e is IBoss).OrderBy(e => Math.Abs(player.X - e.X)).Select(e => (IBoss) e)
+			var boss = map.Entities.Where(e => e is IBoss).OrderBy(e => Math.Abs(player.X - e.X)).Select(e => (IBoss) e)
 				.FirstOrDefault();
-			var cheetoEntity = cheeto as Entity;
+			var bossEntity = boss as Entity;
 
 			// Reaching within 9 pixels of a defeated boss ends the level. Otherwise the lever ends
 			// it, and only the lever adds the 5000 bonus.
-			if (cheeto != null && cheeto.IsFlamingHotCheeto && subBounds.Right > (cheetoEntity.X - 9).Floor() && PlayerControl)
+			if (boss != null && boss.IsFlamingHotCheeto && subBounds.Right > (bossEntity.X - 9).Floor() && PlayerControl)
 			{
 				finishedLevel = true;
-				levelEndRoutine = Coroutine.Create(LeverEndScene.Routine(player, map, this, cheeto, renderer), false);
+				levelEndRoutine = Coroutine.Create(LeverEndScene.Routine(player, map, this, boss, renderer), false);
 				player.SpeedX /= 2;
 			}
 			else if (map.Lever != null && subBounds.Right > map.Lever.X.Floor() && PlayerControl)
 			{
 				finishedLevel = true;
-				levelEndRoutine = Coroutine.Create(LeverEndScene.Routine(player, map, this, cheeto, renderer), false);
+				levelEndRoutine = Coroutine.Create(LeverEndScene.Routine(player, map, this, boss, renderer), false);
 				player.SpeedX /= 2;
 				Score.Value += 5000;
 			}
@@ -512,7 +512,7 @@ namespace SuperBernieWorld
 
 			foreach (var layer in map.Layers)
 			{
-				var sound = false;
+				var coinSoundPlayed = false;
 				
 				if (layer.IsCoinLayer)
 				{
@@ -530,9 +530,9 @@ namespace SuperBernieWorld
 							// Each vote tile collected adds a vote and 3 points. The coin sound
 							// plays at most once per layer per frame, and any earlier coin sound
 							// is stopped first.
-							if (sound) continue;
+							if (coinSoundPlayed) continue;
 
-							sound = true;
+							coinSoundPlayed = true;
 
 							coinSound?.Stop();
 							coinSound = Audio.PlaySound(AssetType.SfxCoin);
@@ -570,26 +570,26 @@ namespace SuperBernieWorld
 			{
 				batch.Begin(BatchSortMode.Deferred, TextureFilter.Point, TextureWrap.ClampBoth, null);
 				var busSprite = Assets.Get<Sprite>(AssetType.BusSprite);
-				var aus = busSprite.GetStanding(Time.Game.TotalSeconds * 8);
-				batch.Draw(aus, new Vector2(BusX.Value - aus.Width / 2d, 208 - aus.Height));
+				var busFrame = busSprite.GetStanding(Time.Game.TotalSeconds * 8);
+				batch.Draw(busFrame, new Vector2(BusX.Value - busFrame.Width / 2d, 208 - busFrame.Height));
 				batch.End();
 			}
 			
 			// The tutorial appears only on the first map and scrolls along with the level.
 			if (mapIndex == 0)
 			{
-				var rounded = renderer.ClampScroll(renderer.Scroll, map.Width);
+				var scroll = renderer.ClampScroll(renderer.Scroll, map.Width);
 				var fullscreenText = Parent.DisableAltEnter ? "" : "Fullscreen " + '\ue11F'.ToStringInvariant();
-				var oo = Core.ControllerType == ControllerType.Keyboard
+				var keyboardMoveGlyphs = Core.ControllerType == ControllerType.Keyboard
 					? " / " + '\ue108'.ToStringInvariant() + '\ue109'.ToStringInvariant()
 					: "";
-				var pp = Core.ControllerType == ControllerType.Keyboard
+				var keyboardCrouchGlyph = Core.ControllerType == ControllerType.Keyboard
 					? " / " + '\ue10A'.ToStringInvariant() + ""
 					: "";
 				
 				font.Draw(string.Format(TutorialText, 
-					'\ue100'.ToStringInvariant(), '\ue101'.ToStringInvariant(), '\ue105'.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? '\ue107'.ToStringInvariant() : ""), '\ue104'.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? '\ue106'.ToStringInvariant() : ""), '\ue102'.ToStringInvariant(), oo, fullscreenText, pp), 
-					48 - rounded, 80, bucket: true);
+					'\ue100'.ToStringInvariant(), '\ue101'.ToStringInvariant(), '\ue105'.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? '\ue107'.ToStringInvariant() : ""), '\ue104'.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? '\ue106'.ToStringInvariant() : ""), '\ue102'.ToStringInvariant(), keyboardMoveGlyphs, fullscreenText, keyboardCrouchGlyph), 
+					48 - scroll, 80, bucket: true);
 			}
 
 			if (CheetoDialogue != null)

@@ -71,8 +71,8 @@ namespace SuperBernieWorld {
 			player.SpeedScalar = 0.5;
 			while (true) {
 				player.Move(InputDirection.Right);
-				player.GetCollisionInfo(out var bounds, out var collider, out var collided);
-				if (collided.Right > Floor(map.Lever.X)) {
+				player.GetCollisionInfo(out _, out _, out var collisionV);
+				if (collisionV.Right > Floor(map.Lever.X)) {
 					break;
 				}
 				yield return 1;
@@ -223,7 +223,7 @@ namespace SuperBernieWorld {
 			}
 			// show score
 			TimeSpan accumulator = TimeSpan.Zero;
-			ISoundInstance flagSound = null;
+			ISoundInstance scoreSound = null;
 			game.ShowEndVotes = true;
 			while (Score.Votes > 0) {
 				accumulator += Time.RealElapsed;
@@ -233,8 +233,8 @@ namespace SuperBernieWorld {
 					accumulator -= frameTime;
 					Score.Votes--;
 					game.LevelEndVotes++;
-					flagSound?.Stop();
-					flagSound = Audio.PlaySound(AssetType.SfxChat, 0.75, 0.67);
+					scoreSound?.Stop();
+					scoreSound = Audio.PlaySound(AssetType.SfxChat, 0.75, 0.67);
 				}
 				yield return 1;
 			}
@@ -251,8 +251,8 @@ namespace SuperBernieWorld {
 					accumulator -= frameTime;
 					if (Score.Value >= 50) { // prevent playing sound on possible .000000001
 						game.LevelEndVotes++;
-						flagSound?.Stop();
-						flagSound = Audio.PlaySound(AssetType.SfxChat, 0.75, 0.67);
+						scoreSound?.Stop();
+						scoreSound = Audio.PlaySound(AssetType.SfxChat, 0.75, 0.67);
 					}
 					Score.Value = Math.Max(0, Score.Value - 50);
 				}

@@ -13,8 +13,8 @@ namespace SuperBernieWorld.Entities
 		protected override IEnumerable<int> Routine()
 		{
 			// Only pops the fist out of its block; the routine ends after that.
-			foreach (var yield in PowerUp.PopOutOfBlock(Parent))
-				yield return yield;
+			foreach (var step in PowerUp.PopOutOfBlock(Parent))
+				yield return step;
 		}
 	}
 }

@@ -59,14 +59,13 @@ namespace SuperBernieWorld.Entities
 			// means a ledge.
 			var x = Parent.Mirror ? softBounds.Left : softBounds.Right;
 			const double offset = 0.33;
-			const double y = offset;
-			var y2 = hardBounds.Bottom + y;
+			var probeY = hardBounds.Bottom + offset;
 
 			var result = false;
 			
 			foreach (var c in Physics.GetCollisions(mapBounds))
 			{
-				if (c.Contains(x, y2))
+				if (c.Contains(x, probeY))
 					result = true;
 			}
 

@@ -32,12 +32,10 @@ namespace SuperBernieWorld.Entities
 			{
 				var b = e as Bernie;
 				if (b == null) continue;
-				Rectangle m;
-				RectangleF bb, bh;
-				b.GetCollisionInfo(out m, out bb, out bh);
+				b.GetCollisionInfo(out _, out var collisionH, out _);
 				// Stays hidden while the player is within 2 units on either side and not at least
 				// 3 units below the lurk height, so it never rises into the player.
-				if (bb.Right >= Parent.X - 2 && bb.Left <= Parent.X + 2 && b.Y < maxY + 3)
+				if (collisionH.Right >= Parent.X - 2 && collisionH.Left <= Parent.X + 2 && b.Y < maxY + 3)
 				{
 					return true;
 				}

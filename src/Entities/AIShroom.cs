@@ -17,13 +17,13 @@ namespace SuperBernieWorld.Entities
 		{
 			// The shroom pops out of its block first; only then, and only if Moves is true, it
 			// starts wandering like AIMeander.
-			foreach (var yield in PowerUp.PopOutOfBlock(Parent))
-				yield return yield;
+			foreach (var step in PowerUp.PopOutOfBlock(Parent))
+				yield return step;
 
 			if (Moves)
 			{
-				foreach (var yield in base.Routine())
-					yield return yield;
+				foreach (var step in base.Routine())
+					yield return step;
 			}
 		}
 	}

@@ -76,13 +76,13 @@ namespace SuperBernieWorld.Entities
             const int heightCheck = 5;
 
             var fromY = Calc.Round(Parent.Y);
-            var pickFromY = Math.Max(0, fromY + heightCheck);
+            var toY = Math.Max(0, fromY + heightCheck);
             var checkX = Calc.Floor(Parent.X);
 
             var open = -1;
             var block = -1;
 
-            for (int y = fromY; y < pickFromY; y++)
+            for (int y = fromY; y < toY; y++)
             {
                 // Row 15 and below are treated as having no floor to drop to.
                 if (y >= 15)

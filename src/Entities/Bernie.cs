@@ -167,14 +167,14 @@ namespace SuperBernieWorld.Entities
                         state.Bounce(dir);
 
                         var entHitbox = ent.GetHitbox();
-                        var palHitbox = GetHitbox();
+                        var playerHitbox = GetHitbox();
 
                         // The shell is pushed out of overlap, capped at 0.45 units per kick, so it
                         // cannot instantly collide again.
                         if (dir == Direction.Left)
-                            ent.X -= Math.Min(0.45, (entHitbox.Right - palHitbox.Left) / 16.0);
+                            ent.X -= Math.Min(0.45, (entHitbox.Right - playerHitbox.Left) / 16.0);
                         else
-                            ent.X += Math.Min(0.45, (palHitbox.Right - entHitbox.Left) / 16.0);
+                            ent.X += Math.Min(0.45, (playerHitbox.Right - entHitbox.Left) / 16.0);
                     };
 
                     if (stomp)

@@ -379,8 +379,8 @@ namespace SuperBernieWorld.Entities
             {
                 // While invulnerable, alpha follows a wave at 7.5 cycles per second to make the
                 // sprite blink.
-                double asd = Invulnerable ? Calc.Wave(Time.Real.TotalSeconds * 15 * Math.PI) : 1;
-                var tint = GetEntityColor(asd);
+                double alpha = Invulnerable ? Calc.Wave(Time.Real.TotalSeconds * 15 * Math.PI) : 1;
+                var tint = GetEntityColor(alpha);
 
                 var tex = this.GetTex();
 

@@ -186,11 +186,11 @@ namespace SuperBernieWorld.Entities
 		{
 			var w = 0.75;
 			var h = 0.75;
-			var t = Calc.Floor((X - w / 2) * 16);
-			var l = Calc.Floor((Y - 1 + (1 - h) / 2) * 16);
+			var l = Calc.Floor((X - w / 2) * 16);
+			var t = Calc.Floor((Y - 1 + (1 - h) / 2) * 16);
 			var r = Calc.Floor((X + w / 2) * 16);
 			var b = Calc.Floor((Y - (1 - h) / 2) * 16);
-			return Rectangle.FromLTRB(t, l, r, b);
+			return Rectangle.FromLTRB(l, t, r, b);
 		}
 	}
 
@@ -411,11 +411,11 @@ namespace SuperBernieWorld.Entities
 		{
 			var w = 0.67;
 			var h = 0.67;
-			var t = Calc.Floor((X - w / 2) * 16);
-			var l = Calc.Floor((Y - 1 + (1 - h) / 2) * 16);
+			var l = Calc.Floor((X - w / 2) * 16);
+			var t = Calc.Floor((Y - 1 + (1 - h) / 2) * 16);
 			var r = Calc.Floor((X + w / 2) * 16);
 			var b = Calc.Floor((Y - (1 - h) / 2) * 16);
-			return Rectangle.FromLTRB(t, l, r, b);
+			return Rectangle.FromLTRB(l, t, r, b);
 		}
 	}
 

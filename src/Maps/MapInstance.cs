@@ -78,15 +78,15 @@ namespace SuperBernieWorld.Maps {
 		}
 
 		private void ConvertFlag() {
-			var flagColumn = -1;
+			var flagBaseRow = -1;
 			// This falls back to the first tileset when none has "outdoor" in its filename;
 			// Tilesets must not be empty.
 			var outdoor = Tilesets[0];
-			var otherTileset = 0;
+			var outdoorIndex = 0;
 			for (int i = 0; i < Tilesets.Count; i++) {
 				if (Tilesets[i].Tileset != null && Tilesets[i].Tileset.Filename != null && Tilesets[i].Tileset.Filename.Contains("outdoor")) {
 					outdoor = Tilesets[i];
-					otherTileset = i;
+					outdoorIndex = i;
 					break;
 				}
 			}
@@ -100,10 +100,10 @@ namespace SuperBernieWorld.Maps {
 							var t = l.Tiles[x - l.Area.Left, y - l.Area.Top];
 							// Only tiles from the chosen tileset count. If several base tiles
 							// exist, the last one scanned sets the flag position.
-							if (t.Tileset == otherTileset) {
+							if (t.Tileset == outdoorIndex) {
 								if (t.Tile == flagBase) {
 									FlagX = x + 0.5;
-									flagColumn = FlagPoleBaseY = y;
+									flagBaseRow = FlagPoleBaseY = y;
 								}
 								else if (flagTiles.Contains(t.Tile)) {
 									l.Tiles[x - l.Area.Left, y - l.Area.Top] = new TileID();
@@ -114,7 +114,7 @@ namespace SuperBernieWorld.Maps {
 				}
 			}
 
-			if (flagColumn > -1) {
+			if (flagBaseRow > -1) {
 				// This is a two-column layer that starts one tile left of the pole's column;
 				// column 1 holds the pole.
 				var flagArea = new Rectangle(Calc.Floor(FlagX) - 1, 0, 2, Height);
@@ -126,7 +126,7 @@ namespace SuperBernieWorld.Maps {
 				};
 				// The pole runs from row 4 down to just above the base, with the top piece fixed
 				// at row 3, so it expects a base below row 4.
-				for (int y = 4; y < flagColumn; y++) {
+				for (int y = 4; y < flagBaseRow; y++) {
 					flagLayer.Tiles[1, y] = new TileID(Tilesets.IndexOf(outdoor), flagPole);
 				}
 				flagLayer.Tiles[1, 3] = new TileID(Tilesets.IndexOf(outdoor), flagTop);
@@ -191,13 +191,13 @@ namespace SuperBernieWorld.Maps {
 					for (int y = 0; y < Height; y++) {
 						for (int x = 0; x < Width; x++) {
 							if (starLayer.Area.Contains(x, y)) {
-								var l = x - starLayer.Area.Left;
-								var m = y - starLayer.Area.Top;
+								var lx = x - starLayer.Area.Left;
+								var ly = y - starLayer.Area.Top;
 								// Tiles 32 to 35 become animated entities, and the tile below each
 								// one becomes the tileset's last tile.
-								if (starLayer.Tiles[l, m].Tile >= 32 && starLayer.Tiles[l, m].Tile <= 35) {
+								if (starLayer.Tiles[lx, ly].Tile >= 32 && starLayer.Tiles[lx, ly].Tile <= 35) {
 									Entities.Add(new TileEntity(this, x, y, bs));
-									starLayer.Tiles[l, m] = new TileID(starLayer.Tiles[l, m].Tileset,ti.Tileset.Last().ID);
+									starLayer.Tiles[lx, ly] = new TileID(starLayer.Tiles[lx, ly].Tileset,ti.Tileset.Last().ID);
 								}
 							}
 						}

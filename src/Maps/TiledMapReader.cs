@@ -294,13 +294,13 @@ namespace SuperBernieWorld.Maps
 		/// Converts a pixel rectangle to tile units by integer division, so parts of a tile are
 		/// dropped; e.g. x 40, width 24 gives x 2, width 1.
 		/// </summary>
-		public static Rectangle ObjectMapToArea(JsonValue map)
+		public static Rectangle ObjectMapToArea(JsonValue obj)
 		{
 			return new Rectangle(
-			    (int)map["x"] / 16,
-			    (int)map["y"] / 16,
-			    (int)map["width"] / 16,
-			    (int)map["height"] / 16
+			    (int)obj["x"] / 16,
+			    (int)obj["y"] / 16,
+			    (int)obj["width"] / 16,
+			    (int)obj["height"] / 16
 			);
 		}
 	}

@@ -60,14 +60,14 @@ namespace SuperBernieWorld.Sprites {
 		/// </summary>
 		public SubTexture GetStanding(double frame, out int f) {
 			if (standing == null || standing.Count == 0) {
-				var standing = moving;
-				f = Calc.Mod(Calc.Floor(frame), standing.Count);
-				return standing[f];
+				var frames = moving;
+				f = Calc.Mod(Calc.Floor(frame), frames.Count);
+				return frames[f];
 			}
 			else {
-				var standing = this.standing;
-				f = Calc.Mod(Calc.Floor(frame), standing.Count);
-				return standing[f];
+				var frames = standing;
+				f = Calc.Mod(Calc.Floor(frame), frames.Count);
+				return frames[f];
 			}
 		}
 		public SubTexture GetIdle(double frame) { int _; return GetIdle(frame, out _); }
@@ -75,84 +75,84 @@ namespace SuperBernieWorld.Sprites {
 			if (idle == null || idle.Count == 0) {
 				return GetStanding(frame, out f);
 			}
-			var sec = idle;
-			f = Calc.Mod(Calc.Floor(frame), sec.Count);
-			return sec[f];
+			var frames = idle;
+			f = Calc.Mod(Calc.Floor(frame), frames.Count);
+			return frames[f];
 		}
 		public SubTexture GetCrouching(double frame) { int _; return GetCrouching(frame, out _); }
 		public SubTexture GetCrouching(double frame, out int f) {
 			if (crouching == null || crouching.Count == 0) {
 				return GetStanding(frame, out f);
 			}
-			var sec = crouching;
-			f = Calc.Mod(Calc.Floor(frame), sec.Count);
-			return sec[f];
+			var frames = crouching;
+			f = Calc.Mod(Calc.Floor(frame), frames.Count);
+			return frames[f];
 		}
 		public SubTexture GetMoving(double frame) { int _; return GetMoving(frame, out _); }
 		public SubTexture GetMoving(double frame, out int f) {
 			if (moving == null || moving.Count == 0) {
 				return GetStanding(frame, out f);
 			}
-			var sec = moving;
-			f = Calc.Mod(Calc.Floor(frame), sec.Count);
-			return sec[f];
+			var frames = moving;
+			f = Calc.Mod(Calc.Floor(frame), frames.Count);
+			return frames[f];
 		}
 		public SubTexture GetSkidding(double frame) { int _; return GetSkidding(frame, out _); }
 		public SubTexture GetSkidding(double frame, out int f) {
 			if (skidding == null || skidding.Count == 0) {
 				return GetMoving(frame, out f);
 			}
-			var sec = skidding;
-			f = Calc.Mod(Calc.Floor(frame), sec.Count);
-			return sec[f];
+			var frames = skidding;
+			f = Calc.Mod(Calc.Floor(frame), frames.Count);
+			return frames[f];
 		}
 		public SubTexture GetJumping(double frame) { int _; return GetJumping(frame, out _); }
 		public SubTexture GetJumping(double frame, out int f) {
 			if (jumping == null || jumping.Count == 0) {
 				return GetMoving(frame, out f);
 			}
-			var sec = jumping;
-			f = Calc.Mod(Calc.Floor(frame), sec.Count);
-			return sec[f];
+			var frames = jumping;
+			f = Calc.Mod(Calc.Floor(frame), frames.Count);
+			return frames[f];
 		}
 		public SubTexture GetFalling(double frame) { int _; return GetFalling(frame, out _); }
 		public SubTexture GetFalling(double frame, out int f) {
 			if (falling == null || falling.Count == 0) {
 				return GetJumping(frame, out f);
 			}
-			var sec = falling;
-			f = Calc.Mod(Calc.Floor(frame), sec.Count);
-			return sec[f];
+			var frames = falling;
+			f = Calc.Mod(Calc.Floor(frame), frames.Count);
+			return frames[f];
 		}
 		public SubTexture GetDying(double frame) { int _; return GetDying(frame, out _); }
 		public SubTexture GetDying(double frame, out int f) {
 			if (dying == null || dying.Count == 0) {
 				return GetStanding(frame, out f);
 			}
-			var sec = dying;
-			f = Calc.Mod(Calc.Floor(frame), sec.Count);
-			return sec[f];
+			var frames = dying;
+			f = Calc.Mod(Calc.Floor(frame), frames.Count);
+			return frames[f];
 		}
 		public SubTexture GetPowerUp(double frame) { int _; return GetPowerUp(frame, out _); }
 		public SubTexture GetPowerUp(double frame, out int f) {
 			if (powerUp == null || powerUp.Count == 0) {
 				return GetStanding(frame, out f);
 			}
-			var sec = powerUp;
-			f = Calc.Mod(Calc.Floor(frame), sec.Count);
-			return sec[f];
+			var frames = powerUp;
+			f = Calc.Mod(Calc.Floor(frame), frames.Count);
+			return frames[f];
 		}
 		public SubTexture GetPowerDown(double frame) { int _; return GetPowerDown(frame, out _); }
 		public SubTexture GetPowerDown(double frame, out int f) {
 			if (powerUp == null || powerUp.Count == 0) {
 				return GetStanding(frame, out f);
 			}
-			var sec = powerUp;
+			var frames = powerUp;
 			// Negating the frame plays the power-up frames backwards; the small offset keeps a
 			// whole frame from landing on the same index as power-up. For example, with four
 			// frames, frame 1 gives index 2 here.
-			f = Calc.Mod(Calc.Floor(-frame - 0.0001), sec.Count);
-			return sec[f];
+			f = Calc.Mod(Calc.Floor(-frame - 0.0001), frames.Count);
+			return frames[f];
 		}
 
 		/// <summary>
