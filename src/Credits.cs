@@ -170,7 +170,7 @@ namespace SuperBernieWorld
                 {
                     // Keeps FirstGlobalID so the map's tile IDs still resolve into the replacement
                     // tileset.
-                    tilesetSwappedMap.Tilesets[i] = new TilesetInfo(tilesetSwappedMap.Tilesets[i].FirstGlobalID, Assets.Get<Tileset>((AssetType)((int)AssetType.TilesetOutdoor1 + index)));
+                    tilesetSwappedMap.Tilesets[i] = new TilesetInfo(tilesetSwappedMap.Tilesets[i].FirstGlobalID, Assets.Get<Tileset>(AssetType.TilesetOutdoor1 + index));
                 }
             }
 

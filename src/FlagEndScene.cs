@@ -141,8 +141,7 @@ namespace SuperBernieWorld
             int frameRuleFrames;
             do
             {
-                var time = game.FrameRuleTime.TotalSeconds;
-                frameRuleFrames = (time * 60).Floor();
+                frameRuleFrames = (game.FrameRuleTime.TotalSeconds * 60).Floor();
                 yield return 1.0;
             } while (frameRuleFrames % 21 != 0);
 

@@ -41,7 +41,6 @@ namespace SuperBernieWorld {
 			cheeto.TextureOverride = () => {
 				return cheeto.Sprite.GetPowerDown((Time.Game - frameStartTime).TotalSeconds * 3);
 			};
-			var font = Core.MainFont;
 			string presidentSpeech = "Please don't kick me out of the White House! How will I make money if I'm not president??";
 			TimeSpan chatAccumulator = TimeSpan.Zero;
 			TimeSpan timePerChar = TimeSpan.FromSeconds(1.0 / 30.0);
@@ -56,7 +55,7 @@ namespace SuperBernieWorld {
 					game.CheetoDialogueLen++;
 					chatAccumulator -= timePerChar;
 					if (!playedVoice && game.CheetoDialogueLen % 3 == 0) {
-						ISoundInstance voice = Audio.PlaySound(AssetType.SfxChat, 1, 1.15);
+						Audio.PlaySound(AssetType.SfxChat, 1, 1.15);
 						playedVoice = true;
 					}
 				}

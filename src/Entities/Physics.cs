@@ -272,7 +272,7 @@ namespace SuperBernieWorld.Entities
                         // When the head hits several blocks, only the one closest to the centre
                         // gets bonked.
                         RectangleF hitBlock = RectangleF.Empty;
-                        double minDist = (double)ushort.MaxValue;
+                        double minDist = ushort.MaxValue;
                         foreach (RectangleF area in GetCollisions(volume))
                         {
                             if (ent.SpeedY < 0 && collisionV_Top.Intersects(area))

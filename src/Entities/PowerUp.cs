@@ -169,8 +169,7 @@ namespace SuperBernieWorld.Entities
 
 		protected override BaseAI CreateAI()
 		{
-			var ai = new AIRoseProjectile(this);
-			return ai;
+			return new AIRoseProjectile(this);
 		}
 
 		public override Entity Clone()
@@ -395,8 +394,7 @@ namespace SuperBernieWorld.Entities
 
 		protected override BaseAI CreateAI()
 		{
-			var ai = new AIThrownProjectile(this);
-			return ai;
+			return new AIThrownProjectile(this);
 		}
 
 		public override Entity Clone()
@@ -473,7 +471,7 @@ namespace SuperBernieWorld.Entities
 		protected override BaseAI CreateAI()
 		{
 			// Patrols two tiles either side of its spawn point and throws one torch at a time.
-			var ai = new AITorcher(this) { 
+			return new AITorcher(this) { 
 				ProjectileMaxCount = 1, 
 				ThrowAnimFrames = 30, 
 				MinX = X - 2, 
@@ -481,7 +479,6 @@ namespace SuperBernieWorld.Entities
 				JumpPeriodScalar = 0.75,
 				ThrowPeriodScalar = 0.5
 			};
-			return ai;
 		}
 
 		public override Entity Clone()
@@ -564,8 +561,7 @@ namespace SuperBernieWorld.Entities
 
         protected override BaseAI CreateAI()
         {
-            var ai = new AITileEntity(this);
-            return ai;
+            return new AITileEntity(this);
         }
 
         public void SetAnim(Animation anim)
@@ -618,8 +614,7 @@ namespace SuperBernieWorld.Entities
 
 		protected override BaseAI CreateAI()
 		{
-			var ai = new AIPopup(this);
-			return ai;
+			return new AIPopup(this);
 		}
 
         public override Entity Clone()

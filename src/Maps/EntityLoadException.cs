@@ -34,8 +34,7 @@ namespace SuperBernieWorld.Maps {
 			if (string.IsNullOrEmpty(name)) {
 				return message;
 			}
-			message = message.EndsWith(".") ? message + " Name was '" + name + "'." : message + ". Name was '" + name + "'.";
-			return message;
+			return message.EndsWith(".") ? message + " Name was '" + name + "'." : message + ". Name was '" + name + "'.";
 		}
 	}
 }

@@ -60,10 +60,6 @@ namespace SuperBernieWorld.Maps
 			map.Width = (int)data["width"];
 			map.Height = (int)data["height"];
 
-			if (data.ContainsKey("properties")) {
-				var props = data["properties"];
-			}
-
 			for (var i = 0; i < data["layers"].Count; i++)
 			{
 				var l = data["layers"][i];

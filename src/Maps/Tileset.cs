@@ -149,8 +149,7 @@ namespace SuperBernieWorld.Maps
 		{
 			// Object tilesets are ready once parsed; image tilesets also wait for their texture to
 			// load.
-			Func<bool> tryInit = () => initialized && (IsObjectTileset || (texture != null && texture.Loaded));
-			if (!loaded && tryInit())
+			if (!loaded && initialized && (IsObjectTileset || (texture != null && texture.Loaded)))
 			{
 				this.loaded = true;
 				if (OnLoad != null)
