@@ -376,9 +376,8 @@ namespace SuperBernieWorld
             System.Console.WriteLine("Initializing Core");
             Core.Init();
             System.Console.WriteLine("Creating render targets");
-            // Matches Core.ScreenWidth by Core.ScreenHeight, the low-resolution picture that
-            // Render scales up.
-            Core.CreateRenderTargets(256, 240);
+            // The low-resolution picture that Render scales up.
+            Core.CreateRenderTargets(Core.ScreenWidth, Core.ScreenHeight);
             System.Console.WriteLine("Initializing assets");
             Assets.Init(Content, AudioContext);
 

@@ -184,11 +184,11 @@ namespace SuperBernieWorld
             batch.Begin();
 
             var portrait = Assets.Get<Texture>(current.Portrait);
-            batch.Draw(portrait, new Vector2((256 - portrait.Width) / 2, (160 - portrait.Height) / 2).Floor(), Color.White);
+            batch.Draw(portrait, new Vector2((Core.ScreenWidth - portrait.Width) / 2, (160 - portrait.Height) / 2).Floor(), Color.White);
 
             batch.End();
 
-            Core.MainFont.DrawInto(current.Text, Rectangle.FromLTRB(16, 160, 256 - 16, 208), Color.White, HAlign.Center, VAlign.Top, visLen: visLen);
+            Core.MainFont.DrawInto(current.Text, Rectangle.FromLTRB(16, 160, Core.ScreenWidth - 16, 208), Color.White, HAlign.Center, VAlign.Top, visLen: visLen);
         }
     }
 

@@ -77,7 +77,7 @@ namespace SuperBernieWorld
 
             string msg = "This game is designed\r\nto get out the vote!\r\n\r\nNewsworthy persons are portrayed and their actual statements are provided to help educate voters and inspire political action.\r\n\r\nAfter you enjoy this game, please support the candidate of your choice in the real world.\r\n\r\nVOTE!";
 
-            Core.MainFont.DrawInto(msg, Rectangle.FromLTRB(32, 32, 256 - 32, 240 - 32), Color.White, HAlign.Center, VAlign.Top);
+            Core.MainFont.DrawInto(msg, Rectangle.FromLTRB(32, 32, Core.ScreenWidth - 32, Core.ScreenHeight - 32), Color.White, HAlign.Center, VAlign.Top);
         }
     }
 }

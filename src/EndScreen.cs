@@ -105,7 +105,7 @@ namespace SuperBernieWorld
 
             string msg = "Congratulations!\r\nYou've helped Bernie defeat the GOP and win the Presidency in Super Bernie World!\r\n\r\nPlease support Bernie in the real world, by voting for him.\r\n\r\nAlso please join us in helping by donating, texting, phone banking, or volunteering for Bernie. You can learn more on the Bernie Sanders campaign website.\r\n\r\nThank you.";
 
-            Core.MainFont.DrawInto(msg, Rectangle.FromLTRB(32, 32, 256 - 32, 240 - 32), Color.White, HAlign.Center, VAlign.Top);
+            Core.MainFont.DrawInto(msg, Rectangle.FromLTRB(32, 32, Core.ScreenWidth - 32, Core.ScreenHeight - 32), Color.White, HAlign.Center, VAlign.Top);
         }
     }
 }

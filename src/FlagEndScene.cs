@@ -156,7 +156,7 @@ namespace SuperBernieWorld
                 double multiplier = (Time.Game - busStart).Divide(busDuration);
                 // Bus moves from fully off the left edge to fully off the right of a 256 pixel
                 // screen over 3 seconds, picking up the player at the halfway point.
-                game.BusX = (Calc.Lerp(-busSprite.SizeX * 16, busSprite.SizeX * 16 + 256, multiplier)).Floor();
+                game.BusX = (Calc.Lerp(-busSprite.SizeX * Core.TileSize, busSprite.SizeX * Core.TileSize + Core.ScreenWidth, multiplier)).Floor();
                 if (multiplier >= 0.5) game.BusPickedUp = true;
                 yield return Math.Min((1.0 - multiplier) * 3.0, 1.0);
             }

@@ -421,7 +421,7 @@ namespace SuperBernieWorld
 
 				// Row 19 counts as fallen off the map. The entity is killed before removal so its
 				// Dying state is set.
-				if (entity.Y >= 19)
+				if (entity.Y >= Core.KillPlaneY)
 				{
 					entity.Die();
 					removeList.Add(entity);
@@ -507,7 +507,7 @@ namespace SuperBernieWorld
 			if (player.Dying && PlayerControl)
 			{
 				// Falling off the map uses a different death sequence from being killed in place.
-				levelEndRoutine = Coroutine.Create(Died(player.Y >= 19), false);
+				levelEndRoutine = Coroutine.Create(Died(player.Y >= Core.KillPlaneY), false);
 			}
 
 			foreach (var layer in map.Layers)
@@ -579,16 +579,16 @@ namespace SuperBernieWorld
 			if (mapIndex == 0)
 			{
 				var scroll = renderer.ClampScroll(renderer.Scroll, map.Width);
-				var fullscreenText = Parent.DisableAltEnter ? "" : "Fullscreen " + '\ue11F'.ToStringInvariant();
+				var fullscreenText = Parent.DisableAltEnter ? "" : "Fullscreen " + Core.ChrFullscreen.ToStringInvariant();
 				var keyboardMoveGlyphs = Core.ControllerType == ControllerType.Keyboard
-					? " / " + '\ue108'.ToStringInvariant() + '\ue109'.ToStringInvariant()
+					? " / " + Core.ChrLeft2.ToStringInvariant() + Core.ChrRight2.ToStringInvariant()
 					: "";
 				var keyboardCrouchGlyph = Core.ControllerType == ControllerType.Keyboard
-					? " / " + '\ue10A'.ToStringInvariant() + ""
+					? " / " + Core.ChrDown2.ToStringInvariant()
 					: "";
 				
 				font.Draw(string.Format(TutorialText, 
-					'\ue100'.ToStringInvariant(), '\ue101'.ToStringInvariant(), '\ue105'.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? '\ue107'.ToStringInvariant() : ""), '\ue104'.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? '\ue106'.ToStringInvariant() : ""), '\ue102'.ToStringInvariant(), keyboardMoveGlyphs, fullscreenText, keyboardCrouchGlyph), 
+					Core.ChrLeft.ToStringInvariant(), Core.ChrRight.ToStringInvariant(), Core.ChrMainBtn.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? Core.ChrMainBtn2.ToStringInvariant() : ""), Core.ChrAltBtn.ToStringInvariant() + (Core.ControllerType != ControllerType.Keyboard ? Core.ChrAltBtn2.ToStringInvariant() : ""), Core.ChrDown.ToStringInvariant(), keyboardMoveGlyphs, fullscreenText, keyboardCrouchGlyph), 
 					48 - scroll, 80, bucket: true);
 			}
 

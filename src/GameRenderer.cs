@@ -28,7 +28,7 @@ namespace SuperBernieWorld {
 		/// at the right; e.g. a 40-tile map gives a range of 0..(40-18+2)*16 = 384 pixels.
 		/// </summary>
 		public int ClampScroll(int scroll, int mapWidth) {
-			return Clamp(scroll, 0, (mapWidth - 18 + 2) * 16);
+			return Clamp(scroll, 0, (mapWidth - DrawTilesX + 2) * TileSize);
 		}
 		/// <summary>
 		/// While a lever exists and is not yet activated, the effective width ends one tile past
@@ -51,7 +51,7 @@ namespace SuperBernieWorld {
 			int clampScroll = ClampScroll(Scroll, map.Width);
 			// Player position relative to the left edge of the clamped view, in tiles.
 			double clampedPlayerX = player.X - (clampScroll / 16.0);
-			return Floor((player.X - Clamp(clampedPlayerX, 6.0, 8)) * 16); // scroll so the player is as close to the middle of the screen as possible
+			return Floor((player.X - Clamp(clampedPlayerX, 6.0, 8)) * TileSize); // scroll so the player is as close to the middle of the screen as possible
 		}
 		/// <summary>
 		/// Moves the camera only when the player leaves the 6..8 tile band from the left edge;
@@ -60,7 +60,7 @@ namespace SuperBernieWorld {
 		void CalcScroll(Entity player) {
 			int clampScroll = ClampScroll(Scroll, GetClampWidth(map));
 			double clampedPlayerX = player.X - (clampScroll / 16.0);
-			Scroll = Floor((player.X - Clamp(clampedPlayerX, 6.0, 8)) * 16); // scroll so the player is as close to the middle of the screen as possible
+			Scroll = Floor((player.X - Clamp(clampedPlayerX, 6.0, 8)) * TileSize); // scroll so the player is as close to the middle of the screen as possible
 		}
 
 		public void GetScreenTiles(out int startX, out int endX, int padding = 0) {
@@ -75,7 +75,7 @@ namespace SuperBernieWorld {
 				scroll = ClampScroll(scroll, mapWidth);
 			}
 			startX = Floor((scroll / 16.0)) - 1 - padding;
-			endX = startX + 18 + 2 + padding;
+			endX = startX + DrawTilesX + 2 + padding;
 		}
 		/// <summary>
 		/// Each parallax layer scrolls at Scroll divided by its speed, so a speed of 2 moves at
@@ -136,7 +136,7 @@ namespace SuperBernieWorld {
 							// Coin tiles draw the animated coin sprite at 8 frames per second
 							// instead of a tileset tile.
 							if (tileID == Core.CoinTile) {
-								batch.Draw(coinSprite.GetStanding(Time.Game.TotalSeconds * 8), new Vector2((xx * 16) - tileScroll, y * 16).Floor(), Color.White, SpriteEffects.None, 0);
+								batch.Draw(coinSprite.GetStanding(Time.Game.TotalSeconds * 8), new Vector2((xx * TileSize) - tileScroll, y * TileSize).Floor(), Color.White, SpriteEffects.None, 0);
 							} else {
 								TilesetInfo tileset = tilesets[tileID.Tileset];
 								Tileset ts = tileset.Tileset;
@@ -144,7 +144,7 @@ namespace SuperBernieWorld {
 								if (tile != null) {
 									batch.DrawSrc(ts.Texture,
 										tile.Source,
-										new Vector2((xx * 16) - tileScroll, y * 16).Floor(),
+										new Vector2((xx * TileSize) - tileScroll, y * TileSize).Floor(),
 										Color.White, SpriteEffects.None, 0
 									);
 								}
@@ -194,7 +194,7 @@ namespace SuperBernieWorld {
 				foreach (var ent in map.Entities) {
 					if (ent.DrawUnder) {
 						double ex = ent.X - startX - 1;
-						ent.Render(batch, new Vector2((ex * 16) - tileScroll, ent.Y * 16).Floor());
+						ent.Render(batch, new Vector2((ex * TileSize) - tileScroll, ent.Y * TileSize).Floor());
 					}
 				}
 				batch.End();
@@ -205,13 +205,13 @@ namespace SuperBernieWorld {
 				foreach (var ent in map.Entities) {
 					if (ent != player && !ent.DrawUnder) {
 						double ex = ent.X - startX - 1;
-						ent.Render(batch, new Vector2((ex * 16) - tileScroll, ent.Y * 16).Floor());
+						ent.Render(batch, new Vector2((ex * TileSize) - tileScroll, ent.Y * TileSize).Floor());
 					}
 				}
 				if (map.FlagSprite != null) {
 					int flagX = Floor(map.FlagX) - startX - 1;
 					Franca.SubTexture tex = map.FlagSprite.GetStanding(0);
-					batch.Draw(tex, new Vector2((flagX * 16) - tileScroll - (tex.Width / 2.0), map.FlagY * 16 - tex.Height).Floor(), Color.White, SpriteEffects.None, 0);
+					batch.Draw(tex, new Vector2((flagX * TileSize) - tileScroll - (tex.Width / 2.0), map.FlagY * TileSize - tex.Height).Floor(), Color.White, SpriteEffects.None, 0);
 				}
 				batch.End();
 				// render player
@@ -226,7 +226,7 @@ namespace SuperBernieWorld {
 					paletteEffect["palCount"].SetValue(new Vector2(1, palTex.Height));
 					paletteEffect.SetSampler(1, palTex, "palSampler", TextureWrap.Repeat, TextureFilter.Nearest);
 					double pxx = player.X - startX - 1;
-					player.Render(batch, new Vector2((pxx * 16) - tileScroll, player.Y * 16).Floor());
+					player.Render(batch, new Vector2((pxx * TileSize) - tileScroll, player.Y * TileSize).Floor());
 					batch.End();
 				}
 			}
@@ -236,7 +236,7 @@ namespace SuperBernieWorld {
 				// particle is still drawn once on the frame it is removed.
 				for (int i = particles.Count - 1; i >= 0; i--) {
 					var particle = particles[i];
-					particle.Render(batch, new Vector2(((particle.Position.X - startX - 1) * 16 - tileScroll), particle.Position.Y * 16));
+					particle.Render(batch, new Vector2(((particle.Position.X - startX - 1) * TileSize - tileScroll), particle.Position.Y * TileSize));
 					if (particle.Dead) {
 						particles.RemoveAt(i);
 					}

@@ -103,7 +103,7 @@ namespace SuperBernieWorld
             renderer.Render(batch, null, null, true);
             Texture logo = Assets.Get<Texture>(AssetType.Logo);
             batch.Begin();
-            batch.Draw(logo, new Vector2((256 - logo.Width) / 2, 24), Color.White);
+            batch.Draw(logo, new Vector2((Core.ScreenWidth - logo.Width) / 2, 24), Color.White);
             batch.End();
             menu.Render(batch);
         }

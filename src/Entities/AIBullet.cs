@@ -19,9 +19,9 @@ namespace SuperBernieWorld.Entities
 				accumulator += Time.GameElapsed;
 				// Moves in quarter-frame steps at 240 steps per second, so speed does not depend
 				// on the frame rate; leftover time carries into the next frame.
-				while (accumulator >= frameTime.Divide(4))
+				while (accumulator >= frameTime.Divide(Physics.TicksPerFrame))
 				{
-					accumulator -= frameTime.Divide(4);
+					accumulator -= frameTime.Divide(Physics.TicksPerFrame);
 
 					if (Parent.Mirror)
 						Parent.X -= 0.018750000000000003 * Parent.SpeedScalar;

@@ -28,7 +28,7 @@ namespace SuperBernieWorld.Entities
             var ai =  new AIShroom(this);
             // When the player is not small, the pickup shows the rose sprite and stays in place
             // instead of wandering.
-            if (Core.BernieState > 0)
+            if (Core.BernieState > BernieState.Small)
             {
                 ai.Moves = false;
                 SetSprite(Assets.Get<Sprite>(AssetType.RoseSprite));

@@ -427,10 +427,10 @@ namespace SuperBernieWorld.Entities
             double heightR = height - 1 / 4f;
 
             return Rectangle.FromLTRB
-                (Calc.Floor((this.X - widthR / 2) * 16),
-                 Calc.Floor((this.Y - heightR) * 16),
-                 Calc.Floor((this.X + widthR / 2) * 16),
-                 Calc.Floor((this.Y) * 16));
+                (Calc.Floor((this.X - widthR / 2) * Core.TileSize),
+                 Calc.Floor((this.Y - heightR) * Core.TileSize),
+                 Calc.Floor((this.X + widthR / 2) * Core.TileSize),
+                 Calc.Floor((this.Y) * Core.TileSize));
         }
 
         /// <summary>

@@ -218,7 +218,7 @@ namespace SuperBernieWorld.Entities
                             accel *= run;
                         }
                         // Caps: walking at .025 tiles per tick, running at .0425.
-                        spx = Calc.Clamp(spx + (ent.MoveDir * accel / 4), -.1 * run / 4, MaxAccel * run / 4);
+                        spx = Calc.Clamp(spx + (ent.MoveDir * accel / 4), -MaxAccel * run / 4, MaxAccel * run / 4);
                     }
                     else
                     {

@@ -185,10 +185,10 @@ namespace SuperBernieWorld.Entities
 		{
 			var w = 0.75;
 			var h = 0.75;
-			var l = Calc.Floor((X - w / 2) * 16);
-			var t = Calc.Floor((Y - 1 + (1 - h) / 2) * 16);
-			var r = Calc.Floor((X + w / 2) * 16);
-			var b = Calc.Floor((Y - (1 - h) / 2) * 16);
+			var l = Calc.Floor((X - w / 2) * Core.TileSize);
+			var t = Calc.Floor((Y - 1 + (1 - h) / 2) * Core.TileSize);
+			var r = Calc.Floor((X + w / 2) * Core.TileSize);
+			var b = Calc.Floor((Y - (1 - h) / 2) * Core.TileSize);
 			return Rectangle.FromLTRB(l, t, r, b);
 		}
 	}
@@ -409,10 +409,10 @@ namespace SuperBernieWorld.Entities
 		{
 			var w = 0.67;
 			var h = 0.67;
-			var l = Calc.Floor((X - w / 2) * 16);
-			var t = Calc.Floor((Y - 1 + (1 - h) / 2) * 16);
-			var r = Calc.Floor((X + w / 2) * 16);
-			var b = Calc.Floor((Y - (1 - h) / 2) * 16);
+			var l = Calc.Floor((X - w / 2) * Core.TileSize);
+			var t = Calc.Floor((Y - 1 + (1 - h) / 2) * Core.TileSize);
+			var r = Calc.Floor((X + w / 2) * Core.TileSize);
+			var b = Calc.Floor((Y - (1 - h) / 2) * Core.TileSize);
 			return Rectangle.FromLTRB(l, t, r, b);
 		}
 	}

@@ -11,7 +11,7 @@ namespace SuperBernieWorld.Maps {
 		/// These are the pole, left, right and top flag tiles, which are removed from the layers
 		/// when the flag is converted.
 		/// </summary>
-		public static readonly List<int> flagTiles = new List<int> { 105, 72, 73, 41 };
+		public static readonly List<int> flagTiles = new List<int> { flagPole, flagLeft, flagRight, flagTop };
 
 		public int Width;
 		public int Height;
@@ -195,7 +195,7 @@ namespace SuperBernieWorld.Maps {
 								var ly = y - starLayer.Area.Top;
 								// Tiles 32 to 35 become animated entities, and the tile below each
 								// one becomes the tileset's last tile.
-								if (starLayer.Tiles[lx, ly].Tile >= 32 && starLayer.Tiles[lx, ly].Tile <= 35) {
+								if (starLayer.Tiles[lx, ly].Tile >= Core.StarBlockMinID && starLayer.Tiles[lx, ly].Tile <= Core.StarBlockMaxID) {
 									Entities.Add(new TileEntity(this, x, y, bs));
 									starLayer.Tiles[lx, ly] = new TileID(starLayer.Tiles[lx, ly].Tileset,ti.Tileset.Last().ID);
 								}

@@ -293,10 +293,10 @@ namespace SuperBernieWorld.Maps
 		public static Rectangle ObjectMapToArea(JsonValue obj)
 		{
 			return new Rectangle(
-			    (int)obj["x"] / 16,
-			    (int)obj["y"] / 16,
-			    (int)obj["width"] / 16,
-			    (int)obj["height"] / 16
+			    (int)obj["x"] / Core.TileSize,
+			    (int)obj["y"] / Core.TileSize,
+			    (int)obj["width"] / Core.TileSize,
+			    (int)obj["height"] / Core.TileSize
 			);
 		}
 	}

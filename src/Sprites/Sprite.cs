@@ -160,10 +160,10 @@ namespace SuperBernieWorld.Sprites {
 		/// x 32 that is 16 pixels wide.
 		/// </summary>
 		static public SubTexture MakeFrame(Texture tex, int charX, int charY, int width, int height) {
-			return new SubTexture(tex, new Rectangle(charX * 16, charY * 16, width * 16, height * 16));
+			return new SubTexture(tex, new Rectangle(charX * Core.TileSize, charY * Core.TileSize, width * Core.TileSize, height * Core.TileSize));
 		}
 		static public SubTexture MakeFrame(Texture tex, int left, int top, int charX, int charY, int width, int height) {
-			return new SubTexture(tex, new Rectangle(left + charX * 16, top + charY * 16, width * 16, height * 16));
+			return new SubTexture(tex, new Rectangle(left + charX * Core.TileSize, top + charY * Core.TileSize, width * Core.TileSize, height * Core.TileSize));
 		}
 	}
 }
