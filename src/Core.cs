@@ -55,8 +55,8 @@ namespace SuperBernieWorld
         public const int StarBlockMaxID = 35;
 
         /// <summary>
-        /// Private-use characters, presumably mapped to prompt glyphs in the pixel fonts; each
-        /// controller font can draw them differently.
+        /// Private-use characters mapped to prompt glyphs in the pixel fonts; each controller
+        /// font can draw them differently.
         /// </summary>
         public const char ChrLeft = (char)0xE100;
         public const char ChrRight = (char)0xE101;

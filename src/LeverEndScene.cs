@@ -104,7 +104,7 @@ namespace SuperBernieWorld {
 				player.Y = Math.Min(player.Y, map.Lever.Y);
 			}
 			// Waits until the player has landed and the boss has finished jumping; the boss AI is
-			// ticked by hand here, presumably because normal updates are stopped.
+			// ticked by hand here, because entities are not updated while an end routine runs.
 			while (!player.OnGround || bossAi != null && bossAi.Jumping) { // wait for jump to finish
 				bossAi?.Tick();
 				yield return 1;
