@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using Franca;
 using Franca.Serialization;
 
-using SuperBernieWorld.Entities;
-
 namespace SuperBernieWorld.Entities
 {
 	public abstract class PowerUp : Entity
